@@ -37,7 +37,8 @@ public partial class z_admin_NewAdmin : System.Web.UI.MasterPage
         }
     }
 
-    protected void Page_Init(object sender, EventArgs e)
+    // Wired to the ScriptManager's Init: Mono's ScriptManager refuses the setting once its own Init has run.
+    protected void sm_Init(object sender, EventArgs e)
     {
         this.sm.EnablePartialRendering = this.GetPartialRendering();
     }

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" CodeFile="KeepSessionAlive.aspx.cs" Inherits="KeepSessionAlive" %>
