@@ -26,7 +26,7 @@ namespace ZAdmin
     {
         public static DataTable GetExtenders(bool enabledOnly)
         {
-            return SqlInvoker.ExecuteReader("SELECT id, name FROM Extenders WHERE enabled = 1 OR @enabledOnly = 0 ORDER BY id", false, "@enabledOnly", enabledOnly);
+            return SqlInvoker.ExecuteReader("SELECT id, name FROM Extenders" + (enabledOnly ? " WHERE enabled = 1" : string.Empty) + " ORDER BY id", false);
         }
     }
 }
