@@ -28,7 +28,7 @@ public partial class z_admin_NewAdmin : System.Web.UI.MasterPage
             }
             else
             {
-                return " style=\u0027width:800px;\u0027";
+                return " style='width:800px;'";
             }
         }
         else
