@@ -235,8 +235,7 @@ public partial class z_admin_NewAdmin : System.Web.UI.MasterPage
         {
             // The table is built once per session and then reused, so pages added later appear
             // only after a new session.
-            this.Session["user-pages"] = CustomPages.GetPages();
-            var pages = Session["user-pages"] as DataTable;
+            DataTable pages = CustomPages.GetPages();
             // The extra column carries a ready-made class attribute so the repeater can style the
             // final item; for three rows only row 2 gets class="last", and an empty table gets
             // none.
@@ -254,9 +253,7 @@ public partial class z_admin_NewAdmin : System.Web.UI.MasterPage
         if (Session["extenders"] == null)
         {
             // Same per-session caching and last-item marking as the user pages above.
-            this.Session["extenders"] = Extenders.GetExtenders(true);
-
-            DataTable extenders = Session["extenders"] as DataTable;
+            DataTable extenders = Extenders.GetExtenders(true);
             extenders.Columns.Add("class");
 
             for (int i = 0; i < extenders.Rows.Count; i++)
@@ -267,13 +264,10 @@ public partial class z_admin_NewAdmin : System.Web.UI.MasterPage
             this.Session["extenders"] = extenders;
         }
 
-        DataTable t = this.Session["user-pages"] as DataTable;
-        DataTable ext = this.Session["extenders"] as DataTable;
-
-        this.repUserPages.DataSource = t;
+        this.repUserPages.DataSource = this.Session["user-pages"];
         this.repUserPages.DataBind();
 
-        this.repExtenders.DataSource = ext;
+        this.repExtenders.DataSource = this.Session["extenders"];
         this.repExtenders.DataBind();
     }
 
