@@ -3,9 +3,12 @@
 # test data on ports of its own and runs tests/http.sh against it. Both install what they need first.
 set -u
 cd "$(dirname "$0")"
-command -v mcs fastcgi-mono-server4 nginx sqlite3 curl >/dev/null || {
-  apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete mono-fastcgi-server4 nginx-light sqlite3 curl >/dev/null
-} || exit 1
+for tool in mcs fastcgi-mono-server4 nginx sqlite3 curl; do
+  command -v "$tool" >/dev/null || {
+    apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete mono-fastcgi-server4 nginx-light sqlite3 curl >/dev/null || exit 1
+    break
+  }
+done
 mkdir -p src/bin && mcs -nologo -t:library -r:System.Web -out:src/bin/obout_ComboBox.dll stubs/Obout/*.cs || exit 1
 tmp=$(mktemp -d)
 trap 'kill $(cat "$tmp"/*.pid 2>/dev/null) 2>/dev/null; rm -rf "$tmp"' EXIT
