@@ -288,11 +288,9 @@ public partial class z_admin_NewAdmin : System.Web.UI.MasterPage
             return;
         }
 
-        string sqlComboboxValue = e.Text.Trim();
-
         // Wrapping in % makes this a contains match, and lowering both sides makes it
         // case-insensitive; "News" becomes "%news%".
-        sqlComboboxValue = "%" + sqlComboboxValue.Trim().ToLower() + "%";
+        string sqlComboboxValue = "%" + e.Text.Trim().ToLower() + "%";
 
         string sql = "SELECT * FROM Articles WHERE LOWER(title) like @title";
 
